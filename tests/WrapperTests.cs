@@ -53,7 +53,7 @@ namespace JsPrinter.Tests
         public void UsbReadsWhatTheFileHeldAndWritesAfterIt()
         {
             setenv("JSPRINTER_USB", "/nonexistent/usb", 1);
-            Assert.Equal(-1, (int)OpenUsb());
+            Assert.Equal(-1, OpenUsb());
             string path = Path.GetTempFileName();
             File.WriteAllText(path, "R");
             setenv("JSPRINTER_USB", path, 1);
