@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 
 namespace JsPrinter.Example
@@ -9,7 +10,7 @@ namespace JsPrinter.Example
     {
         static void Main(string[] args)
         {
-            Wrapper.SOCKADDR_IN addr = new Wrapper.SOCKADDR_IN { sin_family = 2, sin_zero = new byte[8] };
+            Wrapper.SOCKADDR_IN addr = new Wrapper.SOCKADDR_IN { sin_family = (byte)AddressFamily.InterNetwork, sin_zero = new byte[8] };
             addr.sin_port = (ushort)IPAddress.HostToNetworkOrder((short)ushort.Parse(args[1]));
             addr.sin_addr = BitConverter.ToUInt32(IPAddress.Parse(args[0]).GetAddressBytes());
             IntPtr socket = IntPtr.Zero;

@@ -28,7 +28,7 @@ namespace JsPrinter.Tests
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            SOCKADDR_IN addr = new SOCKADDR_IN { sin_family = 2, sin_zero = new byte[8], sin_addr = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes()) };
+            SOCKADDR_IN addr = new SOCKADDR_IN { sin_family = (byte)AddressFamily.InterNetwork, sin_zero = new byte[8], sin_addr = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes()) };
             addr.sin_port = (ushort)IPAddress.HostToNetworkOrder((short)((IPEndPoint)listener.LocalEndpoint).Port);
             IntPtr socket = IntPtr.Zero;
             Assert.True(InitNetSev());
